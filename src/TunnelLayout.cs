@@ -23,9 +23,8 @@ public class TunnelLayout : MonoBehaviour {
             {
                 // 32 panels at 11.25 degrees span 360; odd rows shift by half a step to stagger.
                 Quaternion panelRotation = Quaternion.Euler(90.0f, (j + (i % 2) / 2.0f) * 180.0f / 16.0f, 0.0f);
-                Vector3 pos = (transform.rotation * panelRotation) * (new Vector3(0.0f, offEdge, (float)(2 * i)));
                 panels[i][j] = Instantiate(panel,
-                    pos,
+                    (transform.rotation * panelRotation) * (new Vector3(0.0f, offEdge, 2 * i)),
                     transform.rotation * panelRotation, transform);
             }
         }
@@ -42,8 +41,7 @@ public class TunnelLayout : MonoBehaviour {
                 if (AsplodeStart > 0.0f)
                     offAmt = Mathf.Max(1.0f, ((Time.timeSinceLevelLoad - AsplodeStart - i / 2.0f) * AsplodeSpeed));
 
-                Vector3 pos = go.transform.localRotation * (new Vector3(0.0f, offEdge * offAmt, (float)(2 * i)));
-                go.transform.localPosition = pos;
+                go.transform.localPosition = go.transform.localRotation * (new Vector3(0.0f, offEdge * offAmt, 2 * i));
             }
     }
 }
