@@ -15,9 +15,9 @@ public class PulseCamera : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        float tune = Time.time * Mathf.PI * BPM / 30.0f;
-        cameraToMove.transform.localPosition = Direction * Mathf.Cos(tune);
+        float phase = Time.time * Mathf.PI * BPM / 30.0f;
+        cameraToMove.transform.localPosition = Direction * Mathf.Cos(phase);
         // Roll of up to 20 degrees, period four times the bob's.
-        cameraToMove.transform.localRotation = Quaternion.AngleAxis(20.0f *Mathf.Sin(tune/4.0f), Direction);
+        cameraToMove.transform.localRotation = Quaternion.AngleAxis(20.0f *Mathf.Sin(phase/4.0f), Direction);
     }
 }
