@@ -61,15 +61,14 @@ public class DemoSequence : MonoBehaviour
 
         AsyncOperation async = SceneManager.LoadSceneAsync(events[state].scene);
 
-        // Holds activation until progress reaches 0.9, where Unity pauses a load that may not
-        // activate.
+        // Holds activation until the event's beat; Unity pauses a held load at progress 0.9.
         async.allowSceneActivation = false;
 
         Debug.Log("Pro :" + events[state].scene + " - " + async.progress);
         while (!async.isDone)
         {
             Debug.Log("Pro :" + events[state].scene + " - " + async.progress);
-            if (async.progress >= 0.9f)
+            if (async.progress >= 0.9f && tune.time * BPM / 60.0f >= events[state].beat)
             {
                 async.allowSceneActivation = true;
                 Debug.Log("Async done");
@@ -81,6 +80,9 @@ public class DemoSequence : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (events == null)
+            return;
+
         // Hit ESC to exit demo.
         if (Input.GetKeyDown(KeyCode.Escape))
             Application.Quit();
@@ -106,7 +108,7 @@ public class DemoSequence : MonoBehaviour
             StartCoroutine(preloadScene());
             preloading = true;
         }
-        else if (beat >= events[state].beat)
+        else if (beat >= events[state].beat && SceneManager.GetActiveScene().name == events[state].scene)
         {
             Scene newScene = SceneManager.GetSceneByName(events[state].scene);
             SceneManager.SetActiveScene(newScene);

@@ -28,7 +28,7 @@ public static class Engine
         // A load holds at progress 0.9 until its activation is allowed.
         foreach (AsyncOperation load in loads.Where(load => load.allowSceneActivation).ToArray())
         {
-            loading = load.scene;
+            SceneManager.active = loading = load.scene;
             scenes.GetValueOrDefault(load.scene)?.Invoke();
             loading = null;
             load.isDone = true;

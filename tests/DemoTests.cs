@@ -10,14 +10,15 @@ using Xunit;
 // DemoSequence sets up once per process: the start's demo plays once, with Esc pressed at 1 s.
 public class DemoSequenceTests
 {
-    static List<(string scene, float beat, int roots)> switches = new List<(string, float, int)>();
-    static List<(float beat, float z)> train = new List<(float, float)>();
+    static List<(string scene, float beat, int roots)> switches = new();
+    static List<(float beat, float z)> train = new();
     static float quitAt;
     static bool quitOnEscape;
 
     static DemoSequenceTests()
     {
         DemoSequence demo = Program.Setup();
+        Engine.scenes["Map"] = () => new GameObject("copy").AddComponent<DemoSequence>().tune = demo.tune;
         for (int frame = 1; !Engine.quit; quitAt = frame++ / 60.0f)
         {
             Engine.Frame(1 / 60.0f, frame == 60 ? new[] { KeyCode.Escape } : new KeyCode[0]);
@@ -38,8 +39,8 @@ public class DemoSequenceTests
     {
         Assert.Equal(new[] { "Opening", "Station", "Credits", "Map", "InTube", "Bombadance", "tube dance", "tunnelsplode" }, switches.Select(s => s.scene));
         Assert.All(switches.Zip(new[] { 0, 35, 51, 67, 83, 131, 163, 211 }), s => Assert.InRange(s.First.beat, s.Second, s.Second + 0.1f));
-        Assert.Equal(new[] { 0, 1, 1, 0, 4, 4, 0, 2 }, switches.Select(s => s.roots));
-        Assert.InRange(train[0].beat, 33, 33.2f);
+        Assert.Equal(new[] { 0, 1, 1, 1, 4, 4, 0, 2 }, switches.Select(s => s.roots));
+        Assert.InRange(train[0].beat, 35, 35.2f);
     }
 
     [Fact]
